@@ -58,7 +58,7 @@ namespace Tests
 
         public class EditControl : PropertyGroupPropertyControl
         {
-            public void PreRender() => OnPreRender(EventArgs.Empty);
+            public void RunPreRender() => OnPreRender(EventArgs.Empty);
         }
 
         private static EditControl CreateEditControl()
@@ -98,7 +98,7 @@ namespace Tests
                 panel.Attributes["onclick"] = "show()";
                 control.RenderType = renderType;
 
-                control.PreRender();
+                control.RunPreRender();
 
                 Assert.Equal(renderType == RenderType.Default, panel.Attributes["onclick"] != null);
             }
