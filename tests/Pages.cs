@@ -7,6 +7,10 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Web.UI;
+using Xunit;
+
+// Page types and their classes are recorded in process-wide registries, as the CMS keeps them.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Tests
 {
