@@ -9,7 +9,8 @@ namespace Tests
     /// <summary>Runs the example site as its host does.</summary>
     public class HostTests
     {
-        private static readonly Lazy<Host> Site = new Lazy<Host>(() => Host.Start(Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../example/site"))));
+        private static readonly string SiteFolder = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../example/site"));
+        private static readonly Lazy<Host> Site = new Lazy<Host>(() => Host.Start(SiteFolder));
 
         private static string Get(string path, out int status)
         {
@@ -31,7 +32,7 @@ namespace Tests
         public void ServesTheConfiguredPathFromItsFileAndOtherPathsAsBefore()
         {
             int status;
-            var file = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../example/site/Resources/PropertyGroup.css"));
+            var file = File.ReadAllText(Path.Combine(SiteFolder, "Resources/PropertyGroup.css"));
 
             Assert.Equal(file, Get("/pagetypebuilderui/PROPERTYGROUP.CSS", out status));
             Assert.Equal(file, Get("/Resources/PropertyGroup.css", out status));
