@@ -73,7 +73,7 @@ namespace Tests
         {
             var html = Pages.Render(CreateEditControl()).Replace("\n", " ");
 
-            Assert.Matches("Links_Title_Value.*<span id=\"Links_Tab_1\" class=\"selected\">First</span>.*id=\"Links_TabViewPanel_1\".*Links_Home_Value.*id=\"Links_TabViewPanel_2\".*Links_Blog_Value.*Links_Feed_Value", html);
+            Assert.Matches("Links_Title_Value.*<span id=\"Links_Tab_1\" class=\"selected\">First</span>.*id=\"Links_TabViewPanel_1\">\\s*<table cellspacing=\"0\" style=\"border-collapse:collapse;display:block;\">.*Links_Home_Value.*id=\"Links_TabViewPanel_2\".*Links_Blog_Value.*Links_Feed_Value", html);
             Assert.DoesNotContain("Links_Tab_2", html);
             Assert.DoesNotContain("Links_Tab_3", html);
         }

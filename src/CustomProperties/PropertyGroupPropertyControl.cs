@@ -130,7 +130,7 @@ namespace PageTypeBuilderUI.CustomProperties
                     _tabPanels.Add(panel);
 
                     var table = new Table { CellSpacing = 0 };
-                    generalElement.Style["display"] = "block";
+                    table.Style["display"] = "block";
                     panel.Controls.Add(table);
 
                     // Members are assigned to the current tab by comparing tab names.
