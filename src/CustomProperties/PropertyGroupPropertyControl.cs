@@ -28,7 +28,7 @@ namespace PageTypeBuilderUI.CustomProperties
         /// Holds one panel per tab in tab order, filled by CreateEditControls and read by
         /// OnPreRender.
         /// </summary>
-        private readonly List<Control> _tabPanels = new List<Control>();
+        private readonly List<Panel> _tabPanels = new List<Panel>();
 
         /// <summary>
         /// Stays null until a matching group is found; ApplyEditChanges treats null as nothing to
@@ -377,7 +377,7 @@ namespace PageTypeBuilderUI.CustomProperties
                 return;
             }
 
-            foreach (var panel in _tabPanels.Cast<Panel>().Where(panel => panel.Attributes["onclick"] != null))
+            foreach (var panel in _tabPanels.Where(panel => panel.Attributes["onclick"] != null))
             {
                 panel.Attributes.Remove("onclick");
             }
