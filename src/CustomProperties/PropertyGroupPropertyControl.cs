@@ -213,7 +213,7 @@ namespace PageTypeBuilderUI.CustomProperties
             // "Address-Street_ContainerCell".
             tableDataCell.ID = propertyName + "_ContainerCell";
 
-            // Temporaryly add the property control to the control tree so that the generation of the ClientID property doesn't fail 
+            // Temporarily add the property control to the control tree so that the generation of the ClientID property doesn't fail
             // when accessing the ClientID property of any stacked controls (like when EPiServer.PropertyLongString is delegating to ckeditor)
             Control convertedPropertyControl = propertyControl as Control;
             // For example, "Address-Street" becomes the control ID "Address_Street".
